@@ -1,0 +1,14 @@
+using System;
+using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
+
+namespace AAITD.Particles
+{
+    /// <summary>
+    /// Fires after a particle is removed from a system by the particle's death.
+    /// </summary>
+    /// <param name="p">Particle that has died</param>
+    /// <param name="s">System that the particle belonged to</param>
+    /// <param name="userData">The system's custom supplied object</param>
+    public delegate void ParticleDeathHandler(Particle p, ParticleSystem s, Object userData);
+}
