@@ -107,7 +107,7 @@ namespace AAITD.Components
             RelativeScale = scale;            
         }
 
-        public virtual void Recalculate(float elapsed)
+        public virtual void Recalculate(float elapsed = 0)
         {
             // A static node returns before touching its globals or recursing, so its children are
             // not recalculated through it either.
@@ -184,13 +184,12 @@ namespace AAITD.Components
     {
         SingleTexture = 0,
         Animation = 1,
-        Multisheet = 2
+        Multisheet = 2,
+        FrameIndicies = 3
     }
     public enum Facing
     {
         right = 1,
         left = -1
     }
-
-    public delegate bool ObjectCollisionHandler(Objects.Object2D A, Objects.Object2D B, Vector2 center);
 }

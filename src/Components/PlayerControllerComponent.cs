@@ -10,9 +10,7 @@ using AAITD.Physics;
 using AAITD.Content;
 using AAITD.Graphics;
 using AAITD.States;
-using AAITD.Scene;
 using AAITD.Scripting;
-using AAITD.Events;
 
 namespace AAITD.Components
 {

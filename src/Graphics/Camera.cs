@@ -1,6 +1,5 @@
 using Microsoft.Xna.Framework;
 using AAITD.Components;
-using AAITD.Utilities;
 using AAITD.Objects;
 
 namespace AAITD.Graphics
