@@ -119,6 +119,20 @@ namespace AAITD.Tests
         }
 
         [Fact]
+        public void AnImageLoadsThroughItsMetadataAsset()
+        {
+            game.Run(() =>
+            {
+                GraphicsInfo info = ContentLoader.GetImageWithMetadata("arrow_meta");
+                Assert.Same(ContentLoader.GetTexture("arrow"), info.texture);
+                Assert.Equal("Arrow", info.textureName);
+                Assert.Equal(new Vector2(16, 16), info.origin);
+                Assert.Equal(new Point(32, 32), info.frameSize);
+                Assert.Equal(DrawMode.FrameIndicies, info.drawMode);
+            });
+        }
+
+        [Fact]
         public void AnEmittersBurstRunsThroughItsSystemAndAgesOut()
         {
             game.Run(() =>
