@@ -22,7 +22,7 @@ namespace AAITD.Physics
                 {
                     Object2D a = enabledObjects[i], b = enabledObjects[j];
                     PhysicsComponent pa = a.Physics, pb = b.Physics;
-                    if (pa == null || pb == null || !pa.Collidable || !pb.Collidable || (pa.CollisionMask & pb.CollisionMask) == 0)
+                    if (!pa.Collidable || !pb.Collidable || (pa.CollisionMask & pb.CollisionMask) == 0)
                         continue;
 
                     Vector2 point;

@@ -11,15 +11,15 @@ namespace AAITD.Ships
         /// <summary>
         /// Levels made since the last reset; the first level is number 0.
         /// </summary>
-        public static int LevelNumber = 0;
+        static int levelNumber = 0;
 
         public static Level GenLevel()
         {
             Level level = new Level() { SpawnPoint = new Vector2(200, 100) };
             // Tiers stop at 3, the last entry of ShipFactory's tier tables.
-            int topTier = Math.Min(LevelNumber, ShipFactory.ShieldTierValues.Length - 1);
+            int topTier = Math.Min(levelNumber, ShipFactory.ShieldTierValues.Length - 1);
 
-            for (int i = 0; i < 2 + LevelNumber; i++)
+            for (int i = 0; i < 2 + levelNumber; i++)
             {
                 Ship enemy = ShipFactory.CreateEnemyShip(Util.Random.Next(topTier + 1));
                 enemy.Position = level.SpawnPoint + Util.ConstructVector((float)Util.Random.NextDouble() * MathHelper.TwoPi) * MathHelper.Lerp(700, 1800, (float)Util.Random.NextDouble());
@@ -40,13 +40,13 @@ namespace AAITD.Ships
                 level.clouds.Add(cloud);
             }
 
-            LevelNumber++;
+            levelNumber++;
             return level;
         }
 
         public static void Reset()
         {
-            LevelNumber = 0;
+            levelNumber = 0;
         }
     }
 }

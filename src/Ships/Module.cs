@@ -58,16 +58,17 @@ namespace AAITD.Ships
         /// </summary>
         public void Explode()
         {
-            foreach (var effect in new[] {
-                new { System = ParticleManager.RingExplosionSystem, Prototype = ParticleManager.RingExplosionParticlePrototype },
-                new { System = ParticleManager.FlareExplosionSystem, Prototype = ParticleManager.FlareExplosionParticlePrototype } })
-            {
-                Particle particle = Particle.GetPooledParticle();
-                particle.Prototype(effect.Prototype);
-                particle.Position = Position;
-                effect.System.AddParticles(new List<Particle> { particle });
-            }
+            AddParticle(ParticleManager.RingExplosionSystem, ParticleManager.RingExplosionParticlePrototype);
+            AddParticle(ParticleManager.FlareExplosionSystem, ParticleManager.FlareExplosionParticlePrototype);
             ((PointEmitter)ParticleManager.FireballEmitter).EmitToSystem(5f, Vector2.UnitX, 8f, Position);
+        }
+
+        void AddParticle(ParticleSystem system, Particle prototype)
+        {
+            Particle particle = Particle.GetPooledParticle();
+            particle.Prototype(prototype);
+            particle.Position = Position;
+            system.AddParticles(new List<Particle> { particle });
         }
     }
 }

@@ -24,8 +24,7 @@ namespace AAITD.Ships
         protected Projectile(Vector2 position, PhysicsWorld world)
         {
             Position = position;
-            // Hits are found by MainState, not by the physics world.
-            Physics = new PhysicsComponent(world) { Collidable = false };
+            Physics = new PhysicsComponent(world);
         }
 
         public abstract bool CheckCollision(Ship ship, out Vector2 point);
