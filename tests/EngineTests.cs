@@ -101,6 +101,25 @@ namespace AAITD.Tests
         }
 
         [Fact]
+        public void ALambdaScriptRunsItsStepsOnceActivated()
+        {
+            var log = new List<string>();
+            IEnumerable<ScriptResponse> Body()
+            {
+                log.Add("first");
+                yield return new WaitFrames(1);
+                log.Add("second");
+            }
+            var runner = new ScriptComponent();
+            runner.Wipe();
+            runner.ActivateScript(new LambdaScript(Body));
+
+            runner.Update(0.1f);
+            runner.Update(0.1f);
+            Assert.Equal(new[] { "first", "second" }, log);
+        }
+
+        [Fact]
         public void ContentLoadsByNameAndAfterDispose()
         {
             game.Run(() =>

@@ -75,9 +75,7 @@ namespace AAITD.Scripting
         }
         public override Metadata GetMetadata
         {
-            // Every LambdaScript has a null name, so registering one under its name throws
-            // ArgumentNullException.
-            get { return new Metadata() { }; }
+            get { return new Metadata() { Name = "LambdaScript" }; }
         }
 
         public override IEnumerable<ScriptResponse> Execute()
