@@ -1,5 +1,7 @@
+using System.Collections.Generic;
 using System.Linq;
 using Microsoft.Xna.Framework;
+using Microsoft.Xna.Framework.Graphics;
 using Xunit;
 using AAITD.Components;
 using AAITD.Graphics;
@@ -98,6 +100,26 @@ namespace AAITD.Tests
 
                 next.buttons[0].onButtonPress();
                 Assert.Same(main, GlobalStateManager.Peek());
+            });
+        }
+
+        [Fact]
+        public void EndScreensShowTheirFirstButtonOnlyOnceTheVeilHasFadedIn()
+        {
+            game.Run(() =>
+            {
+                var buttons = new List<Button> { new Button(true, "First", Vector2.Zero, () => { }, false) };
+                var end = new EndState(buttons, new ScriptState(), Color.Gray);
+                using var batch = new SpriteBatch(game.Game.GraphicsDevice);
+                for (int i = 0; i < 254; i++)
+                {
+                    end.Draw(batch);
+                    end.Update(Frame);
+                }
+                Assert.False(buttons[0].visible);
+                end.Draw(batch);
+                end.Update(Frame);
+                Assert.True(buttons[0].visible);
             });
         }
 

@@ -12,8 +12,8 @@ namespace AAITD.States
         public EndState(List<Button> _buttons, ScriptState _state, Color _color) : base(_buttons, null)
         {
             state = _state;
-            fade.A = 0;
             fade = _color;
+            fade.A = 0;
         }
 
         /// <summary>
