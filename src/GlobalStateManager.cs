@@ -112,14 +112,15 @@ namespace AAITD
         }
 
         /// <summary>
-        /// Pops down to the bottom state, taken to be the title screen, then clears game objects.
-        /// On an empty stack the loop never ends.
+        /// Pops down to the bottom state, taken to be the title screen, then clears game objects
+        /// and resets level generation. On an empty stack the loop never ends.
         /// </summary>
         public static void PopToTitle()
         {
             for (int i = states.Count; i != 1; i--)
                 states.Pop();
             ClearShit();
+            LevelFactory.Reset();
         }
 
         public static GameState Peek()
@@ -143,8 +144,7 @@ namespace AAITD
         }
 
         /// <summary>
-        /// Objects are taken out of the physics world first, then the lists are emptied, and then
-        /// level generation is reset.
+        /// Objects are taken out of the physics world first, then the lists are emptied.
         /// </summary>
         public static void ClearShit()
         {
@@ -166,7 +166,6 @@ namespace AAITD
             MainState.Ships.Clear();
             MainState.Projectiles.Clear();
             MainState.Debris.Clear();
-            LevelFactory.Reset();
         }
     }
 }

@@ -24,7 +24,6 @@ namespace AAITD.Tests
         internal static MainState StartPlay()
         {
             GlobalStateManager.PopToTitle();
-            LevelFactory.Reset();
             GlobalStateManager.titleState.buttons[0].onButtonPress();
             GlobalStateManager.introState.buttons[0].onButtonPress();
             return (MainState)GlobalStateManager.Peek();
@@ -100,6 +99,27 @@ namespace AAITD.Tests
 
                 next.buttons[0].onButtonPress();
                 Assert.Same(main, GlobalStateManager.Peek());
+            });
+        }
+
+        [Fact]
+        public void EachLevelHasOneMoreEnemyUntilTheGameReturnsToTheTitle()
+        {
+            game.Run(() =>
+            {
+                MainState main = StartPlay();
+                Assert.Equal(2, MainState.CurrentLevel.Ships.Count);
+                for (int enemies = 3; enemies <= 4; enemies++)
+                {
+                    while (!MainState.CurrentLevel.Target.IsDead)
+                        MainState.CurrentLevel.Target.TakeHit(1000, MainState.CurrentLevel.Target.Position);
+                    main.Update(Frame);
+                    GlobalStateManager.transitionState.buttons[0].onButtonPress();
+                    Assert.Equal(enemies, MainState.CurrentLevel.Ships.Count);
+                }
+
+                StartPlay();
+                Assert.Equal(2, MainState.CurrentLevel.Ships.Count);
             });
         }
 
