@@ -45,7 +45,6 @@ namespace AAITD.Tests
         class Steps : Script
         {
             public string Name;
-            public List<string> Log;
             public Func<IEnumerable<ScriptResponse>> Body;
             public override Metadata GetMetadata { get { return new Metadata { Name = Name }; } }
             public override IEnumerable<ScriptResponse> Execute() { return Body(); }
