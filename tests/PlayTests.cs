@@ -94,6 +94,7 @@ namespace AAITD.Tests
                 Assert.Same(GlobalStateManager.transitionState.buttons, next.buttons);
                 Assert.NotSame(first, MainState.CurrentLevel);
                 Assert.Contains(MainState.Player, MainState.Ships);
+                Assert.Contains(MainState.Player, MainState.world.enabledObjects);
                 Assert.Contains(MainState.CurrentLevel.Target, MainState.Ships);
                 Assert.Equal(MainState.CurrentLevel.SpawnPoint, MainState.Player.Position);
 

@@ -152,9 +152,10 @@ namespace AAITD.States
             if(CurrentLevel.Target == Player || CurrentLevel.Target.IsDead)
             {
                 CurrentLevel = LevelFactory.GenLevel();
-                // Ships is refilled below, so the player is added back after the clear.
+                // ClearShit takes the player out of Ships and the physics world, so it is added back to both.
                 GlobalStateManager.ClearShit();
                 Ships.Add(Player);
+                world.enabledObjects.Add(Player);
                 Util.Add(Ships, CurrentLevel.Ships);
                 Ships.Add(CurrentLevel.Target);
                 Player.Position = CurrentLevel.SpawnPoint;
