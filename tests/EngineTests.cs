@@ -97,6 +97,19 @@ namespace AAITD.Tests
                 runner.Update(0.1f);
             // The other script runs until it is paused, then the swap leaves only "swapped".
             Assert.Equal(new[] { "start", "frames", "seconds", "other", "other", "swapped", "swapped" }, log);
+
+            // A script that swaps to itself starts again on the next update.
+            var again = new Steps { Name = "again" };
+            again.Body = () => Again();
+            IEnumerable<ScriptResponse> Again()
+            {
+                log.Add("again");
+                yield return Script.Swap("again");
+            }
+            runner.ActivateScript(again);
+            runner.Update(0.1f);
+            runner.Update(0.1f);
+            Assert.Equal(2, log.Count(l => l == "again"));
         }
 
         [Fact]

@@ -58,6 +58,8 @@ namespace AAITD.Components
             // Iterates a copy because UpdateScript may add or remove scripts during the loop.
             foreach (ActiveScript current in Active.ToList())
             {
+                // An instance that an earlier script removed in this update is not stepped.
+                if (!Active.Contains(current)) continue;
                 switch (current.Status)
                 {
                     case ActiveScript.ScriptStatus.Paused:
@@ -139,11 +141,11 @@ namespace AAITD.Components
                     case ScriptAction.Kind.Pause:
                         PauseScript(Scripts[action.Target]);
                         break;
-                    // The target is added before this script is removed, so swapping to itself
+                    // This script is removed before the target is added, so swapping to itself
                     // leaves only the new instance.
                     case ScriptAction.Kind.Swap:
-                        ActivateScript(Scripts[action.Target]);
                         DeactivateScript(a.Script);
+                        ActivateScript(Scripts[action.Target]);
                         break;
                 }
             }
