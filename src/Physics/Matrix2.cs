@@ -85,14 +85,13 @@ namespace AAITD.Physics
         }
 
         /// <summary>
-        /// Uses the transpose: CreateRotation(theta) times (1,0) gives (cos, -sin), which turns the
-        /// vector by -theta rather than theta.
+        /// CreateRotation(theta) times (1,0) gives (cos, sin), turning the vector by theta.
         /// </summary>
         public static Vector2 operator *(Matrix2 lhs, Vector2 rhs)
         {
             Vector2 result;
-            result.X = lhs.M11 * rhs.X + lhs.M21 * rhs.Y;
-            result.Y = lhs.M12 * rhs.X + lhs.M22 * rhs.Y;
+            result.X = lhs.M11 * rhs.X + lhs.M12 * rhs.Y;
+            result.Y = lhs.M21 * rhs.X + lhs.M22 * rhs.Y;
             return result;
         }
 
