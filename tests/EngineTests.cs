@@ -208,6 +208,12 @@ namespace AAITD.Tests
             parent.Recalculate();
             Assert.Equal(0.5f, child.GlobalRotation, 3);
             Assert.Throws<Exception>(() => child.RelativePosition = new Vector2(float.NaN, 0));
+            var scaled = new TransformationComponent(new Vector2(0, 10), 0, new TransformationComponent(Vector2.Zero, MathHelper.PiOver2, new Vector2(2, 3)));
+            Assert.Equal(-30, scaled.GlobalPosition.X, 3);
+
+            Vector2 turned = Matrix2.CreateRotation(MathHelper.PiOver2) * Vector2.UnitX;
+            Assert.Equal(0, turned.X, 3);
+            Assert.Equal(1, turned.Y, 3);
 
             game.Run(() =>
             {

@@ -112,9 +112,8 @@ namespace AAITD.Components
             // A static node returns before touching its globals or recursing, so its children are
             // not recalculated through it either.
             if (Static) return;
-            // Rotates the relative offset by the parent's global rotation, scales it and adds the
-            // parent's position. Parent scale multiplies only the cosine terms, so off-axis parts
-            // stay unscaled.
+            // Scales the relative offset by the parent's global scale, rotates it by the parent's
+            // global rotation and adds the parent's position.
             Vector2 snapshot = RelativePosition;
             
             //Recompute my scale, rotation, and position
@@ -128,8 +127,8 @@ namespace AAITD.Components
                 _globalScale.X = Parent.GlobalScale.X * RelativeScale.X;
                 _globalScale.Y = Parent.GlobalScale.Y * RelativeScale.Y;
                 _globalPosition = new Vector2(
-                (float)Math.Cos(-Parent.GlobalRotation) * Parent.GlobalScale.X * snapshot.X + (float)Math.Sin(-Parent.GlobalRotation) * snapshot.Y + Parent.GlobalPosition.X,
-                -(float)Math.Sin(-Parent.GlobalRotation) * snapshot.X + (float)Math.Cos(-Parent.GlobalRotation) * Parent.GlobalScale.Y * snapshot.Y + Parent.GlobalPosition.Y);
+                (float)Math.Cos(-Parent.GlobalRotation) * Parent.GlobalScale.X * snapshot.X + (float)Math.Sin(-Parent.GlobalRotation) * Parent.GlobalScale.Y * snapshot.Y + Parent.GlobalPosition.X,
+                -(float)Math.Sin(-Parent.GlobalRotation) * Parent.GlobalScale.X * snapshot.X + (float)Math.Cos(-Parent.GlobalRotation) * Parent.GlobalScale.Y * snapshot.Y + Parent.GlobalPosition.Y);
             }
             else
             {
