@@ -121,6 +121,11 @@ namespace AAITD.Tests
 
                 Assert.True(Vector2.Dot(Vector2.Normalize(missile.Physics.Velocity), Vector2.UnitY) > before);
                 Assert.Equal(400, missile.Physics.Velocity.Length(), 2);
+
+                // A missile given a target keeps it over the nearer ship.
+                var aimed = (MissileProjectile)ProjectileFactory.GetMissile(enemy.Position, Vector2.UnitX, 1, MainState.Player, 0);
+                aimed.Update(Frame);
+                Assert.Same(MainState.Player, aimed.Target);
             });
         }
     }

@@ -54,7 +54,7 @@ namespace AAITD.Ships
         /// </summary>
         public static Projectile GetMissile(Vector2 position, Vector2 direction, int level, Ship target, int source)
         {
-            var missile = new MissileProjectile(position + direction * 25f, direction * 400, world, null)
+            var missile = new MissileProjectile(position + direction * 25f, direction * 400, world, target)
             {
                 Damage = level,
                 Graphics = new GraphicsComponent(ContentLoader.GetTexture("missile")),
