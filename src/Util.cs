@@ -84,9 +84,7 @@ namespace AAITD
 
         public static Vector2 RandomUnitVector()
         {
-            // Pi / 2 * 2 equals Pi, so theta lies in [0, Pi) and only the half of directions with
-            // non-negative Y is produced.
-            float theta = (float)Random.NextDouble() * MathHelper.Pi / 2 * 2;
+            float theta = (float)Random.NextDouble() * MathHelper.Pi * 2;
             return ConstructVector(theta);
         }
 

@@ -187,6 +187,14 @@ namespace AAITD.Tests
         }
 
         [Fact]
+        public void RandomUnitVectorsPointAllAroundTheCircle()
+        {
+            var directions = Enumerable.Range(0, 200).Select(i => Util.RandomUnitVector()).ToList();
+            Assert.Contains(directions, d => d.Y < 0);
+            Assert.Contains(directions, d => d.Y > 0);
+        }
+
+        [Fact]
         public void GradientBlendsBetweenItsStepsAndClampsAtTheEnds()
         {
             var g = new Gradient(Color.Black, Color.White, Color.Red);
