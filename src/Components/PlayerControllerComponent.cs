@@ -61,11 +61,6 @@ namespace AAITD.Components
 
         MouseState mouse;
         Vector2 rot = new Vector2();
-        /// <summary>
-        /// Kept as a field, so RayCast returns the last ship ever hit when the current ray hits
-        /// nothing, and a target stays selected after the cursor leaves it.
-        /// </summary>
-        Ship returnShip = null;
 
         int trackerCount = 150;
         float retRotator = 0;
@@ -351,10 +346,13 @@ namespace AAITD.Components
             rot.Normalize();
             rot *= -1; // Because our game's origin isn't in the top left corner.
 
-            // The mouse ray runs every frame after the stick ray and overwrites its result, even
-            // while a pad is used.
-            target = this.RayCast(MainState.Ships.Where(s => !s.Equals(MainState.Player)), new Ray(Util.ToVector3(Physics.Position), Util.ToVector3(rot)), 1200);
-            PlayerControllerComponent.target = new WeakReference(target);
+            // The mouse ray runs every frame only while no pad is connected, so it does not
+            // overwrite the stick's target.
+            if (!currentPadState.IsConnected)
+            {
+                target = this.RayCast(MainState.Ships.Where(s => !s.Equals(MainState.Player)), new Ray(Util.ToVector3(Physics.Position), Util.ToVector3(rot)), 1200);
+                PlayerControllerComponent.target = new WeakReference(target);
+            }
 
             if (mouse.LeftButton == ButtonState.Pressed || currentPadState.Triggers.Right > 0.95f)
             {
@@ -389,11 +387,12 @@ namespace AAITD.Components
         }
 
         /// <summary>
-        /// Returns the nearest ship whose bounding circle the ray hits within limit; ships are
-        /// circles at Z=0 so the 3D Ray test works in the plane.
+        /// Returns the nearest ship whose bounding circle the ray hits within limit, or null;
+        /// ships are circles at Z=0 so the 3D Ray test works in the plane.
         /// </summary>
         public Ship RayCast(IEnumerable<Ship> ships, Ray ray, float limit)
         {
+            Ship returnShip = null;
             float minDistance = float.MaxValue;
             foreach (Ship s in ships)
             {
