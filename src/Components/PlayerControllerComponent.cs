@@ -234,6 +234,8 @@ namespace AAITD.Components
                             currentState.IsKeyUp(Keys.S) && currentState.IsKeyUp(Keys.D) &&
                             currentState.IsKeyUp(Keys.Q) && currentState.IsKeyUp(Keys.E))
                                 State = PlayerMovementState.Stopped;
+                            // The normal cap holds unless boost raises it below.
+                            Physics.SpeedCap = speedCap;
                             if (currentState.IsKeyDown(Keys.W))
                             {
                                 // Boost raises the speed cap to 300 and doubles thrust; with
