@@ -132,6 +132,7 @@ namespace AAITD.Components
                         if (thrusterInstance.Volume < 0.01f)
                         {
                             thrusterInstance.Stop();
+                            thrusterInstance.Dispose();
                             thrusterInstance = null;
                         }
                     }
@@ -142,6 +143,7 @@ namespace AAITD.Components
                         if (maneuveringInstance.Volume < 0.01f)
                         {
                             maneuveringInstance.Stop();
+                            maneuveringInstance.Dispose();
                             maneuveringInstance = null;
                         }
                     }
@@ -221,6 +223,7 @@ namespace AAITD.Components
                                 if (maneuveringInstance.Volume < 0.05f)
                                 {
                                     maneuveringInstance.Stop();
+                                    maneuveringInstance.Dispose();
                                     maneuveringInstance = null;
                                 }
                             }
@@ -374,8 +377,8 @@ namespace AAITD.Components
                     m.currentCooldown--;
                 }
 
-                // Only one shot sound plays at a time; once it finishes the instance is cleared,
-                // and the next held frame starts a new one.
+                // Only one shot sound plays at a time; once it finishes the instance is disposed
+                // and cleared, and the next held frame starts a new one.
                 if (shotInstance == null)
                 {
                     shotInstance = shootEffect.CreateInstance();
@@ -383,7 +386,10 @@ namespace AAITD.Components
                     shotInstance.Play();
                 }
                 else if (shotInstance.State == SoundState.Stopped)
+                {
+                    shotInstance.Dispose();
                     shotInstance = null;
+                }
             }
             base.Update(elapsed);
         }
