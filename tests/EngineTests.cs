@@ -195,6 +195,15 @@ namespace AAITD.Tests
         }
 
         [Fact]
+        public void WeatherSwitchesItsEmitterToTheChosenWeather()
+        {
+            Weather.Initialize();
+            EmitterSettings snow = Weather.UpperEmitter.EmitterSettings;
+            Weather.SetWeather(1, WeatherType.Ash);
+            Assert.NotSame(snow, Weather.UpperEmitter.EmitterSettings);
+        }
+
+        [Fact]
         public void GradientBlendsBetweenItsStepsAndClampsAtTheEnds()
         {
             var g = new Gradient(Color.Black, Color.White, Color.Red);

@@ -27,6 +27,10 @@ namespace AAITD.Particles
         {
             Intensity = intensity;
             WeatherType = type;
+            // The emitter takes the chosen weather's settings; with none it emits nothing.
+            if (type == WeatherType.Snow) SetSnow();
+            else if (type == WeatherType.Ash) SetAsh();
+            else if (type == WeatherType.None) Intensity = 0;
         }
 
         public static void Initialize()
