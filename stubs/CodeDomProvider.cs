@@ -1,6 +1,6 @@
 // Stand-in for System.CodeDom's compiler (CodeDomProvider, CompilerParameters, CompilerResults),
 // whose C# provider compiles nothing on .NET: the files go to Roslyn, compiled against the
-// assemblies loaded in the running program.
+// assemblies that the CompilerParameters reference.
 using System;
 using System.IO;
 using System.Linq;
@@ -19,9 +19,8 @@ namespace System.CodeDom.Compiler
         public CompilerResults CompileAssemblyFromFile(CompilerParameters options, params string[] fileNames)
         {
             var trees = fileNames.Select(f => CSharpSyntaxTree.ParseText(File.ReadAllText(f), path: f));
-            var references = AppDomain.CurrentDomain.GetAssemblies()
-                .Where(a => !a.IsDynamic && a.Location != "")
-                .Select(a => MetadataReference.CreateFromFile(a.Location));
+            var references = options.ReferencedAssemblies.Cast<string>()
+                .Select(path => MetadataReference.CreateFromFile(path));
             var compilation = CSharpCompilation.Create(Path.GetRandomFileName(), trees, references,
                 new CSharpCompilationOptions(OutputKind.DynamicallyLinkedLibrary));
 

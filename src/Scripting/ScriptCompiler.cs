@@ -17,6 +17,10 @@ namespace AAITD.Scripting
         {
             CodeDomProvider p = CodeDomProvider.CreateProvider("CSharp");
             CompilerParameters cp = new CompilerParameters();
+            // Scripts build against the game, MonoGame and the framework, as loaded now.
+            foreach (System.Reflection.Assembly loaded in AppDomain.CurrentDomain.GetAssemblies())
+                if (!loaded.IsDynamic && loaded.Location != "")
+                    cp.ReferencedAssemblies.Add(loaded.Location);
             // Compilation errors are not checked; CompiledAssembly fails if the build did not
             // succeed.
             CompilerResults cr = p.CompileAssemblyFromFile(cp, filename);
