@@ -263,6 +263,16 @@ namespace AAITD.Tests
             Assert.True(body.Physics.Collide(new Ray(new Vector3(500, 800, 0), Vector3.UnitX), 100, out point));
             Assert.Equal(580, point.X, 2);
             Assert.False(body.Physics.Collide(new Ray(new Vector3(500, 800, 0), Vector3.UnitX), 50, out point));
+
+            // A child moves by its own velocity in the world, wherever its parent stands and faces.
+            var parent = new AAITD.Objects.Object2D { Position = new Vector2(100, 0), Rotation = MathHelper.PiOver2 };
+            var child = new AAITD.Objects.Object2D();
+            parent.AddChild(child);
+            child.Physics = new PhysicsComponent(new PhysicsWorld()) { Velocity = new Vector2(10, 0), AngularVelocity = 0.5f };
+            child.Update(1);
+            Assert.Equal(110, child.Position.X, 3);
+            Assert.Equal(0, child.Position.Y, 3);
+            Assert.Equal(MathHelper.PiOver2 + 0.5f, child.Rotation, 3);
         }
     }
 }

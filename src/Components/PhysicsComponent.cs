@@ -19,7 +19,19 @@ namespace AAITD.Components
 		/// </summary>
 		public static bool EnableImplicitIntegration = false;
 
-		public Vector2 Position { get { return Transform.GlobalPosition; } set { Transform.RelativePosition = value; } }
+		/// <summary>
+		/// Read and written in world space; under a parent the value is stored relative to it.
+		/// </summary>
+		public Vector2 Position
+		{
+			get { return Transform.GlobalPosition; }
+			set
+			{
+				Matrix parent = Matrix.Identity;
+				if (Transform.Parent != null) Transform.Parent.GetMatrixTransform(out parent);
+				Transform.RelativePosition = Vector2.Transform(value, Matrix.Invert(parent));
+			}
+		}
 		public Vector2 PreviousPosition;
 		Vector2 _velocity;
 		/// <summary>
@@ -30,7 +42,7 @@ namespace AAITD.Components
 		public Vector2 Accelleration;
 		public Vector2 Force;
 
-		public float Rotation { get { return Transform.GlobalRotation; } set { Transform.RelativeRotation = value; } }
+		public float Rotation { get { return Transform.GlobalRotation; } set { Transform.RelativeRotation = value - (Transform.Parent == null || Transform.DisableParentRotation ? 0 : Transform.Parent.GlobalRotation); } }
 		public float PreviousRotation;
 
 		public float AngularVelocity;
