@@ -180,9 +180,14 @@ namespace AAITD.Tests
                 Assert.Equal(Color.Yellow, p.Color);
                 sparks.Update(1 / 60f);
                 Assert.Equal(Color.Lerp(Color.Yellow, Color.OrangeRed, 0.1f), p.Color);
+                int deaths = 0;
+                ParticleDeathHandler died = (dead, system, data) => deaths++;
+                sparks.OnParticleDeath.Add(died);
                 for (int i = 2; i < 20; i++)
                     sparks.Update(1 / 60f);
+                sparks.OnParticleDeath.Remove(died);
                 Assert.Empty(sparks.Particles);
+                Assert.Equal(3, deaths);
             });
         }
 

@@ -5,7 +5,7 @@ using Microsoft.Xna.Framework.Graphics;
 namespace AAITD.Particles
 {
     /// <summary>
-    /// Fires after a particle is removed from a system by the particle's death.
+    /// Fires when a particle dies, before it is removed from its system.
     /// </summary>
     /// <param name="p">Particle that has died</param>
     /// <param name="s">System that the particle belonged to</param>

@@ -90,6 +90,10 @@ namespace AAITD.Particles
                     // Dead particles are collected and removed after the loop because removing
                     // from Particles while iterating it would throw.
                     cleanup.Add(p);
+                    foreach (ParticleDeathHandler h in OnParticleDeath)
+                    {
+                        h(p, this, UserData[p.DataIndex]);
+                    }
                     // Returned to the pool before removal; the particle object must not be used
                     // again by this system afterwards.
                     Particle.ReturnPooledParticle(p);
