@@ -322,6 +322,7 @@ namespace AAITD.Particles
             SparkSystem.AnimationScale = 1f;
 
             SparkSystem.OnParticleUpdate.Add(ParticleSystem.GradientColorController);
+            SparkSystem.OnParticleUpdate.Add(ParticleSystem.ParticleForceEffect);
 
             var userOptions = new ParticleSystem.DefaultUserOptions();
 
