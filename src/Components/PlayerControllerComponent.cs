@@ -257,7 +257,6 @@ namespace AAITD.Components
                                 }
                                 else
                                 {
-                                    Physics.SpeedCap = speedCap;
                                     Physics.Accelleration += Vector2.Transform(new Vector2(0, -1), Matrix.CreateRotationZ(Physics.Rotation)) * accellerationFactor;
                                     thrusterInstance.Volume = 0.35f;
                                 }
