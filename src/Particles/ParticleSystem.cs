@@ -72,9 +72,8 @@ namespace AAITD.Particles
         public override void Update(float elapsed)
         {
             List<Particle> cleanup = new List<Particle>();
-            foreach (Particle i in this.Particles)
+            foreach (Particle p in this.Particles)
             {
-                Particle p = i;
                 foreach (ParticleUpdateHandler h in OnParticleUpdate)
                 {
                     // UserData must hold an entry at p.DataIndex, or this indexing throws.
@@ -100,9 +99,8 @@ namespace AAITD.Particles
                 }
 
             }
-            foreach (Particle pc in cleanup)
+            foreach (Particle p in cleanup)
             {
-                Particle p = pc;
                 this.Particles.Remove(p);
             }
             cleanup.Clear();

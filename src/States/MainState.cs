@@ -82,10 +82,9 @@ namespace AAITD.States
             if (!Pause)
             {
                 //Gets first 10 closest ships.
-                foreach (var k in Ships.OrderBy((k) => Vector2.Distance(Player.Position, k.Position)).Take(10))
+                foreach (Ship a in Ships.OrderBy((k) => Vector2.Distance(Player.Position, k.Position)).Take(10))
                 {
                     //Update those.
-                    Ship a = k;
                     a.Update(elapsed);
                 }
                 //Update all projectiles.
@@ -109,9 +108,8 @@ namespace AAITD.States
                 else
                 {
                     //Gets the first 15 closest ships.
-                    foreach (var ka in Ships.OrderBy((k) => Vector2.Distance(Player.Position, k.Position)).Take(15))
+                    foreach (Ship a in Ships.OrderBy((k) => Vector2.Distance(Player.Position, k.Position)).Take(15))
                     {
-                        Ship a = ka;
                         Vector2 res;
                         //If the ship isn't ourself, and our projectile is armed, and we intersect
                         if (a.ID != p.SourceID && p.Armed && p.CheckCollision(a, out res))
@@ -126,9 +124,8 @@ namespace AAITD.States
             Projectiles.RemoveAll((p) => p.IsDead);
 
             //Ship Management
-            foreach (var i in Ships)
+            foreach (Ship k in Ships)
             {
-                Ship k = i;
                 //Deregister.
                 if (k.IsDead)
                     world.enabledObjects.Remove(k);
@@ -209,9 +206,8 @@ namespace AAITD.States
             }
 
             //Draw Ships.
-            foreach (var i in Ships)
+            foreach (Ship k in Ships)
             {
-                Ship k = i;
                 k.Draw(spriteBatch);
                 k.DebugDraw(spriteBatch, ContentLoader.GetFont("DebugFont"));
 
