@@ -407,9 +407,7 @@ namespace AAITD.Components
                 float? dist = ray.Intersects(bs);
                 if (dist.HasValue)
                 {
-                    float? d = dist;
-                    float m = minDistance;
-                    if ((d.GetValueOrDefault() < m) && d.HasValue && d < limit)
+                    if (dist.Value < minDistance && dist.Value < limit)
                     {
                         minDistance = dist.Value;
                         returnShip = s;
