@@ -33,13 +33,13 @@ namespace AAITD
         /// </summary>
         public static void Load()
         {
-            introState = new AAITD.States.ExpositionState(
-          "IntroTest", new List<AAITD.States.Button>
+            introState = new ExpositionState(
+          "IntroTest", new List<Button>
             { 
-                new AAITD.States.Button(true,
+                new Button(true,
                     "Start Game",
                     new Vector2(585, 460),
-                    new AAITD.States.Button.PressEventHandler(() => GlobalStateManager.Push(new MainState())),
+                    new Button.PressEventHandler(() => GlobalStateManager.Push(new MainState())),
                     false)
             });
             titleState = new MenuState(new List<Button>
@@ -158,7 +158,7 @@ namespace AAITD
                 MainState.world.enabledObjects.Remove(projectile);
             }
 
-            foreach (AAITD.Ships.Module module in MainState.Debris)
+            foreach (Module module in MainState.Debris)
             {
                 MainState.world.enabledObjects.Remove(module);
             }

@@ -44,11 +44,11 @@ namespace AAITD.Components
         #region Constructors
         public ScriptComponent()
         {
-            this.Active = new List<ScriptComponent.ActiveScript>();
+            this.Active = new List<ActiveScript>();
         }
         public ScriptComponent(Object2D o)
         {
-            this.Active = new List<ScriptComponent.ActiveScript>();
+            this.Active = new List<ActiveScript>();
             this.Container = o;
         }
         #endregion
@@ -179,8 +179,8 @@ namespace AAITD.Components
         public void PauseScript(Script script)
         {
             // Paused instances are skipped by Update and no code here ever resumes them.
-            IEnumerable<ActiveScript> columns = from s in Active where s.Script == script select s;
-            foreach (ActiveScript active in columns)
+            IEnumerable<ActiveScript> instances = from s in Active where s.Script == script select s;
+            foreach (ActiveScript active in instances)
             {
                 active.Status = ActiveScript.ScriptStatus.Paused;
             }
