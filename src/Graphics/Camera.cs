@@ -24,13 +24,13 @@ namespace AAITD.Graphics
             var scale = this.Transform.GlobalScale;
             var rotation = this.Transform.GlobalRotation;
             var translation = -this.Transform.GlobalPosition;
-            var translation1 = Matrix.CreateTranslation(translation.X, translation.Y, 0);
-            var rotation1 = Matrix.CreateRotationZ(rotation);
-            var translation2 = Matrix.CreateTranslation(1280, 720, 0);
-            var scale1 = Matrix.CreateScale(scale.X, scale.Y, 1);
+            var translationMatrix = Matrix.CreateTranslation(translation.X, translation.Y, 0);
+            var rotationMatrix = Matrix.CreateRotationZ(rotation);
+            var offsetMatrix = Matrix.CreateTranslation(1280, 720, 0);
+            var scaleMatrix = Matrix.CreateScale(scale.X, scale.Y, 1);
             // Row-vector order: move to camera, rotate, offset by (1280, 720), then scale; at 0.5
             // scale the camera position maps to (640, 360).
-            return translation1 * rotation1 * translation2 * scale1;
+            return translationMatrix * rotationMatrix * offsetMatrix * scaleMatrix;
         }
         public Vector2 Deproject(Vector2 v)
         {

@@ -217,10 +217,10 @@ namespace AAITD.States
                 if (dire.Length() > 0.00001f)
                 {
                     dire.Normalize();
-                    Texture2D metatron = ContentLoader.GetTexture("arrow");
+                    Texture2D arrow = ContentLoader.GetTexture("arrow");
                     // The arrow sits 200 units from the player in the direction of each ship,
                     // drawn at quarter scale.
-                    spriteBatch.Draw(metatron, Player.Position + dire * 200, null, Color.White, Util.Polar(dire), new Vector2(metatron.Width / 2, metatron.Height / 2), 0.25f, SpriteEffects.None, 0);
+                    spriteBatch.Draw(arrow, Player.Position + dire * 200, null, Color.White, Util.Polar(dire), new Vector2(arrow.Width / 2, arrow.Height / 2), 0.25f, SpriteEffects.None, 0);
                 }
             }
 
