@@ -28,7 +28,7 @@ namespace AAITD.Particles
         {
             get
             {
-                return ((float)ElapsedLife / (float)MaxLife);
+                return (float)ElapsedLife / MaxLife;
             }
         }
 

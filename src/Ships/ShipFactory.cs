@@ -85,8 +85,7 @@ namespace AAITD.Ships
             // normalises to NaN.
             mgun.Activate = (m, mo) =>
             {
-                Vector2 targ = new Vector2(mo.X, mo.Y);
-                Vector2 dir = targ - m.Position;
+                Vector2 dir = mo - m.Position;
                 dir.Normalize();
                 Projectile bullet = ProjectileFactory.GetBullet(DetermineSide(mo, m), dir, level, m.ParentID);
                 if(m.IsPlayer) bullet.fromPlayer = true;
@@ -117,8 +116,7 @@ namespace AAITD.Ships
             mgun.AddChild(turretTwo);
             mgun.Activate = (m, mo) =>
             {
-                Vector2 targ = new Vector2(mo.X, mo.Y);
-                Vector2 dir = targ - m.Position;
+                Vector2 dir = mo - m.Position;
                 dir.Normalize();
                 Projectile bullet = ProjectileFactory.GetRaycastBullet(DetermineSide(mo, m), dir, level, m.ParentID);
                 if (m.IsPlayer) bullet.fromPlayer = true;
@@ -141,8 +139,7 @@ namespace AAITD.Ships
             };
             mmis.Activate = (m, mo) =>
             {
-                Vector2 targ = mo;
-                Vector2 dir = targ - m.Position;
+                Vector2 dir = mo - m.Position;
                 Vector3 tv = Util.ToVector3(dir);
                 Vector3 sideOne = Vector3.Cross(Util.ToVector3(Util.ConstructVector(m.Rotation + (float)Math.PI / 2.0f)), Vector3.Backward);
                 Vector3 sideTwo = Vector3.Cross(Util.ToVector3(Util.ConstructVector(m.Rotation + (float)Math.PI / 2.0f)), Vector3.Forward);
